@@ -1,4 +1,5 @@
 using EMC.Api.Base.Models;
+using EMC.Api.Base.Models.Shared.SatelliteData;
 using EMC.CoreLib.Data;
 using EMC.CoreLib.Data.Enums;
 using Newtonsoft.Json;
@@ -56,6 +57,12 @@ namespace EMC.Api.Lib.Models
         public double? ValueD { get; set; }
 
         public byte[] Value { get; set; }
+
+        public string TextValue { get; set; }
+
+        public Container SatelliteData { get; set; }
+
+        public ProtocolContainer ProtocolSatelliteData { get; set; }
 
         /// <summary>
         /// Set only through SetDataForJson, so callers cannot assign it directly after

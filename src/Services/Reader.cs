@@ -4,6 +4,7 @@ using EMC.Api.Base.Models.Reading.Requests;
 using EMC.Api.Base.Models.Reading.Responses;
 using EMC.Api.Base.Models.Reading.Shared;
 using EMC.Api.Lib.Common;
+using EMC.Api.Lib.Models;
 using EMC.Api.Lib.Utils;
 using EMC.CoreLib.Data;
 using EMC.CoreLib.Data.Enums;

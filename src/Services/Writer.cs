@@ -4,6 +4,7 @@ using EMC.Api.Base.Models.Enums;
 using EMC.Api.Base.Models.Shared;
 using EMC.Api.Base.Models.Writing.Requests;
 using EMC.Api.Base.Models.Writing.Responses;
+using EMC.Api.Lib.Models;
 using EMC.Api.Lib.Utils;
 using EMC.CoreLib.Data;
 using EMC.CoreLib.Data.Enums;
@@ -91,7 +92,7 @@ namespace EMC.Api.Lib.Services
                 bool flag = false;
                 foreach (EMCElement emcElement in replaceData.Value)
                 {
-                    if (emcElement.Type == ElementType.PROTOCOL)
+                    if (emcElement.Type == EMCDataType.PROTOCOL)
                     {
                         if (flag)
                             return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный запрос! Попытка записать нескольких протоколов поверх одного \"" + replaceData.Key + "\"!");

@@ -8,6 +8,7 @@ using EMC.CoreLib.Data.Enums;
 using EMC.CoreLib.Data.Enums.Promts;
 using EMC.CoreLib.Utils;
 using EMC.Api.Lib.Extensions.Shared;
+using EMC.Api.Lib.Models;
 using MongoDB.Bson.Serialization;
 using MongoDB.Bson;
 using EMC.CoreLib.Data.Shared.SatelliteData;
@@ -79,7 +80,7 @@ namespace EMC.Api.Lib.Utils
 
 
 
-				switch (eMCElement.Type)
+				switch (Convert(eMCElement.Type))
 				{
 					// Protocol entries read ProtocolSatelliteData, while SubProtocol and UserData
 					// entries read SatelliteData. Every other type skips straight to the
@@ -187,7 +188,7 @@ namespace EMC.Api.Lib.Utils
 
 			if (record.BsonValue != null)
 			{
-				switch (eMCElement.Type)
+				switch (Convert(eMCElement.Type))
 				{
 					case ElementType.Protocol:
 						if (record.BsonValue.TryToProtocolContainer(out var serialized, out var listErrors))
@@ -252,7 +253,7 @@ namespace EMC.Api.Lib.Utils
 
 			if (record.BsonValue != null)
 			{
-				switch (eMCElement.Type)
+				switch (Convert(eMCElement.Type))
 				{
 					case ElementType.Protocol:
 						if (record.BsonValue.TryToProtocolContainer(out var serialized, out var listErrors))
