@@ -130,7 +130,7 @@ namespace EMC.Api.Lib.Utils
 				// data.
 				if (eMCElement.DataForJson is not null && emcRecord.BsonValue == null)
 				{
-					emcRecord.BsonValue = eMCElement.DataForJson.ToBsonDocument();
+					emcRecord.BsonValue = eMCElement.DataForJson.ToBsonDocument(eMCElement.DataForJson.GetType());
 				}
 
 
@@ -312,8 +312,6 @@ namespace EMC.Api.Lib.Utils
 			// elements as they are then, after the ids above were assigned.
 			var roots = treeElements.Where(e => e.TreeHelper.IsRoot);
 			var headers = treeElements.Where(e => e.TreeHelper.IsHeader);
-			var parents = treeElements.Where(e => e.TreeHelper.ParentPointer is not null);
-			var starts = treeElements.Where(e => e.TreeHelper.StartPointer is not null);
 			foreach (var root in roots)
 			{
 				// An element is linked when its RootPointer equals the root's SelfPointer.
@@ -331,14 +329,14 @@ namespace EMC.Api.Lib.Utils
 				}
 			}
 			// The pass order does not matter, because each pass writes a different id field.
-			foreach (var nstart in starts)
+			foreach (var nstart in treeElements)
 			{
 				foreach (var ne in treeElements.Where(fr => fr.TreeHelper.StartPointer == nstart.TreeHelper.SelfPointer))
 				{
 					ne.StartId = nstart.Id;
 				}
 			}
-			foreach (var npar in parents)
+			foreach (var npar in treeElements)
 			{
 				foreach (var ne in treeElements.Where(fr => fr.TreeHelper.ParentPointer == npar.TreeHelper.SelfPointer))
 				{
