@@ -5,7 +5,6 @@ using EMC.Api.Lib.Init;
 using EMC.CoreLib.Services;
 using EMC.CoreLib.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
-using System;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -16,7 +15,8 @@ namespace EMC.Api.Lib.Tests
         [Fact]
         public async Task RegisteredServicesSaveAndRead()
         {
-            var (coreReader, coreWriter, _) = EMCFactory.Create("tarantool-" + Guid.NewGuid(), "mongodb-test");
+            var (tarantool, mongo) = TestTree.NewStore();
+            var (coreReader, coreWriter, _) = EMCFactory.Create(tarantool, mongo);
             var provider = new ServiceCollection()
                 .AddSingleton(coreReader)
                 .AddSingleton(coreWriter)

@@ -20,7 +20,16 @@ namespace EMC.Api.Lib.Tests
     {
         public static readonly DateTime Start = DateTime.UtcNow.AddHours(-1);
 
-        public static (IReader, IWriter) Create() => Factory.Create("tarantool-" + Guid.NewGuid(), "mongodb-test");
+        /// <summary>
+        /// Connection strings that name a store of the caller's own.
+        /// </summary>
+        public static (string, string) NewStore() => ("tarantool-" + Guid.NewGuid(), "mongodb-test");
+
+        public static (IReader, IWriter) Create()
+        {
+            var (tarantool, mongo) = NewStore();
+            return Factory.Create(tarantool, mongo);
+        }
 
         /// <summary>
         /// A Protocol root (0), a SubProtocol header (1) under the root, and a UserData child (2)

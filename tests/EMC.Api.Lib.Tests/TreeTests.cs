@@ -64,7 +64,7 @@ namespace EMC.Api.Lib.Tests
         [Fact]
         public async Task DataForJsonOfAnyClassIsStored()
         {
-            var connection = ("tarantool-" + Guid.NewGuid(), "mongodb-test");
+            var connection = TestTree.NewStore();
             var (_, writer) = Factory.Create(connection.Item1, connection.Item2);
             var items = TestTree.Build();
             items[2].SetDataForJson(new Note { Text = "seen" });
