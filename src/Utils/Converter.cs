@@ -283,8 +283,9 @@ namespace EMC.Api.Lib.Utils
 						break;
 				}
 			}
-			// Runs for every type, not just the three with satellite containers.
-			eMCElement.SetDataForJson(BsonSerializer.Deserialize<T>(record.BsonValue));
+			// Runs for every type that has a stored document, not just the three with satellite containers.
+			if (record.BsonValue != null)
+				eMCElement.SetDataForJson(BsonSerializer.Deserialize<T>(record.BsonValue));
 			return eMCElement;
 		}
 		#endregion
