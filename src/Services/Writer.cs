@@ -74,7 +74,7 @@ namespace EMC.Api.Lib.Services
             if (request.ReplaceDatas == null || request.ReplaceDatas.Count == 0)
                 return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный запрос! Не заполнен параметр \"ReplaceDatas\"!");
             // newMap and dictionary link each header key with its parsed id; a repeated Guid in
-            // another key form would make Add throw before the try block.
+            // another key form rejects the request.
             Dictionary<string, EMCId> newMap = new Dictionary<string, EMCId>();
             Dictionary<EMCId, string> dictionary = new Dictionary<EMCId, string>();
             // All headers are validated before any write, so one malformed key or multi-protocol
@@ -86,7 +86,8 @@ namespace EMC.Api.Lib.Services
                     return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный идентификатор [" + replaceData.Key + "] заголовка!");
                 EMCId emcId = new EMCId(newHeaderGuid);
                 newMap.Add(replaceData.Key, emcId);
-                dictionary.Add(emcId, replaceData.Key);
+                if (!dictionary.TryAdd(emcId, replaceData.Key))
+                    return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный запрос! Повтор заголовка [" + replaceData.Key + "]!");
                 // Marks that a PROTOCOL element was already seen in this entry; a second one
                 // rejects the request.
                 bool flag = false;
