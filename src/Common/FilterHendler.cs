@@ -65,9 +65,9 @@ namespace EMC.Api.Lib.Common
                     // and as the map key.
                     var no_ui = UMKBCoreAPI.Common.Converters.GetLongID(item.Lib, item.Id);
                     filter.PatientIds.Add(no_ui);
-                    // Dictionary.Add throws ArgumentException when two requested patients fold to
-                    // the same id, even though the HashSet above quietly drops the duplicate.
-                    patientMap.Add(no_ui, item);
+                    // When two requested patients fold to the same id, the first keeps the map
+                    // entry, as the HashSet above quietly drops the duplicate.
+                    patientMap.TryAdd(no_ui, item);
                 }
             }
 
