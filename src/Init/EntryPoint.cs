@@ -17,12 +17,14 @@ namespace EMC.Api.Lib.Init
 
         public static void InitIfNeed(IReader reader, IWriter writer)
         {
-            // Unlocked fast path; concurrent first callers can both pass it, and the last one
-            // inside the lock wins.
+            // Unlocked fast path; concurrent first callers can both pass it, so the flag is
+            // checked again inside the lock and the first one wins.
             if (IsInit)
                 return;
             lock (locker)
             {
+                if (IsInit)
+                    return;
                 Reader = reader;
                 Writer = writer;
                 IsInit = true;
