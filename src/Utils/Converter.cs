@@ -89,7 +89,7 @@ namespace EMC.Api.Lib.Utils
 						var container = eMCElement.ProtocolSatelliteData.ToCoreProtocolContainer();
 						if (container is not null)
 						{
-							if (test = container.TryToBsomDocument(out var bsonDoc, out var listErrors))
+							if (test = container.TryToBsonDocument(out var bsonDoc, out var listErrors))
 							{
 								emcRecord.BsonValue = bsonDoc;
 							}
@@ -111,7 +111,7 @@ namespace EMC.Api.Lib.Utils
 							var contSrc = eMCElement.SatelliteData.ToCoreContainer();
 							if (contSrc is not null)
 							{
-								if (test = contSrc.TryToBsomDocument(out var bsonDoc, out var listErrors))
+								if (test = contSrc.TryToBsonDocument(out var bsonDoc, out var listErrors))
 								{
 									emcRecord.BsonValue = bsonDoc;
 								}

@@ -19,7 +19,7 @@ namespace EMC.Api.Lib.Extensions.Shared
         /// Never throws; on failure bsonDocument is null and errorMessages holds the exception text
         /// followed by a fixed description.
         /// </summary>
-        internal static bool TryToBsomDocument(this CoreLib.Data.Shared.SatelliteData.Container obj, out BsonDocument bsonDocument, out List<string> errorMessages)
+        internal static bool TryToBsonDocument(this CoreLib.Data.Shared.SatelliteData.Container obj, out BsonDocument bsonDocument, out List<string> errorMessages)
         {
             // Both outs are cleared first so a caller always sees null errors on success and a
             // null document on failure.

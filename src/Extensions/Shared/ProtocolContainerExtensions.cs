@@ -21,7 +21,7 @@ namespace EMC.Api.Lib.Extensions.Shared
         /// Never throws; on failure bsonDocument is null and errorMessages holds the exception text
         /// and a fixed description.
         /// </summary>
-        internal static bool TryToBsomDocument(this CoreLib.Data.Shared.SatelliteData.ProtocolContainer obj, out BsonDocument bsonDocument, out List<string> errorMessages)
+        internal static bool TryToBsonDocument(this CoreLib.Data.Shared.SatelliteData.ProtocolContainer obj, out BsonDocument bsonDocument, out List<string> errorMessages)
         {
             errorMessages = null;
             bsonDocument = null;
