@@ -112,8 +112,7 @@ namespace EMC.Api.Lib.Extensions.Shared
         internal static Api.Base.Models.Shared.SatelliteData.Visual.Shared.ImageData ToBaseImageData(this CoreLib.Data.Shared.SatelliteData.Visual.Shared.ImageData obj) => new Api.Base.Models.Shared.SatelliteData.Visual.Shared.ImageData(obj.Layer, obj.Width, obj.Height, obj.Name);
 
         /// <summary>
-        /// Segmentations and Box must be non-null; Box goes through the Box overload of
-        /// ToBaseSegmentation, picked by argument type.
+        /// Segmentations and Box must be non-null.
         /// </summary>
         internal static Api.Base.Models.Shared.SatelliteData.Visual.Shared.Anotation ToBaseAnotation(this CoreLib.Data.Shared.SatelliteData.Visual.Shared.Anotation obj)
         {
@@ -125,16 +124,12 @@ namespace EMC.Api.Lib.Extensions.Shared
 
             // Constructor order is Id, IsScrowd, Layer, CategoryIndex, segmentations, box, Area;
             // the other direction uses the same order.
-            return new Api.Base.Models.Shared.SatelliteData.Visual.Shared.Anotation(obj.Id, obj.IsScrowd, obj.Layer, obj.CategoryIndex, segmentations, obj.Box.ToBaseSegmentation(), obj.Area);
+            return new Api.Base.Models.Shared.SatelliteData.Visual.Shared.Anotation(obj.Id, obj.IsScrowd, obj.Layer, obj.CategoryIndex, segmentations, obj.Box.ToBaseBox(), obj.Area);
         }
 
         internal static Api.Base.Models.Shared.SatelliteData.Visual.Shared.Segmentation ToBaseSegmentation(this CoreLib.Data.Shared.SatelliteData.Visual.Shared.Segmentation obj) => new Api.Base.Models.Shared.SatelliteData.Visual.Shared.Segmentation(obj.Count, obj.X, obj.Y);
 
-        /// <summary>
-        /// Shares its name with the segmentation converter; overload resolution by parameter type
-        /// tells them apart.
-        /// </summary>
-        internal static Api.Base.Models.Shared.SatelliteData.Visual.Shared.Box ToBaseSegmentation(this CoreLib.Data.Shared.SatelliteData.Visual.Shared.Box obj) => new Api.Base.Models.Shared.SatelliteData.Visual.Shared.Box(obj.TopLeftX, obj.TopLeftY, obj.Width, obj.Height);
+        internal static Api.Base.Models.Shared.SatelliteData.Visual.Shared.Box ToBaseBox(this CoreLib.Data.Shared.SatelliteData.Visual.Shared.Box obj) => new Api.Base.Models.Shared.SatelliteData.Visual.Shared.Box(obj.TopLeftX, obj.TopLeftY, obj.Width, obj.Height);
         #endregion
         #region BaseToCore
         /// <summary>
@@ -185,15 +180,12 @@ namespace EMC.Api.Lib.Extensions.Shared
                 segmentations.Add(itm.ToCoreSegmentation());
             }
 
-            return new CoreLib.Data.Shared.SatelliteData.Visual.Shared.Anotation(obj.Id, obj.IsScrowd, obj.Layer, obj.CategoryIndex, segmentations, obj.Box.ToCoreSegmentation(), obj.Area);
+            return new CoreLib.Data.Shared.SatelliteData.Visual.Shared.Anotation(obj.Id, obj.IsScrowd, obj.Layer, obj.CategoryIndex, segmentations, obj.Box.ToCoreBox(), obj.Area);
         }
 
         internal static CoreLib.Data.Shared.SatelliteData.Visual.Shared.Segmentation ToCoreSegmentation(this Api.Base.Models.Shared.SatelliteData.Visual.Shared.Segmentation obj) => new CoreLib.Data.Shared.SatelliteData.Visual.Shared.Segmentation(obj.Count, obj.X, obj.Y);
         
-        /// <summary>
-        /// Box overload, chosen by parameter type, of the segmentation-named converter.
-        /// </summary>
-        internal static CoreLib.Data.Shared.SatelliteData.Visual.Shared.Box ToCoreSegmentation(this Api.Base.Models.Shared.SatelliteData.Visual.Shared.Box obj) => new CoreLib.Data.Shared.SatelliteData.Visual.Shared.Box(obj.TopLeftX, obj.TopLeftY, obj.Width, obj.Height);
+        internal static CoreLib.Data.Shared.SatelliteData.Visual.Shared.Box ToCoreBox(this Api.Base.Models.Shared.SatelliteData.Visual.Shared.Box obj) => new CoreLib.Data.Shared.SatelliteData.Visual.Shared.Box(obj.TopLeftX, obj.TopLeftY, obj.Width, obj.Height);
         #endregion
 
         /// <summary>
