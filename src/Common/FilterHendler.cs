@@ -63,11 +63,11 @@ namespace EMC.Api.Lib.Common
                 {
                     // Lib and Id are folded into one ulong, which is used both as the filter key
                     // and as the map key.
-                    var no_ui = UMKBCoreAPI.Common.Converters.GetLongID(item.Lib, item.Id);
-                    filter.PatientIds.Add(no_ui);
+                    var patientLongId = UMKBCoreAPI.Common.Converters.GetLongID(item.Lib, item.Id);
+                    filter.PatientIds.Add(patientLongId);
                     // When two requested patients fold to the same id, the first keeps the map
                     // entry, as the HashSet above quietly drops the duplicate.
-                    patientMap.TryAdd(no_ui, item);
+                    patientMap.TryAdd(patientLongId, item);
                 }
             }
 

@@ -18,9 +18,9 @@ namespace EMC.Api.Lib.Init
             bool useMetrics = false,
             ILoggerFactory loggerFactory = null)
         {
-            (IEMCReader _emcReader, IEMCWriter _emcWriter, _) = EMCFactory.Create(tarantoolCnnStr, mongoDbCnnStr, useMetrics, loggerFactory);
+            (IEMCReader emcReader, IEMCWriter emcWriter, _) = EMCFactory.Create(tarantoolCnnStr, mongoDbCnnStr, useMetrics, loggerFactory);
             
-            return (new Reader(_emcReader), new Writer(_emcWriter));
+            return (new Reader(emcReader), new Writer(emcWriter));
         }
     }
 }

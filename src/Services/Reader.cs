@@ -82,16 +82,16 @@ namespace EMC.Api.Lib.Services
                         intersectIds.Add(new EMCId(guid));
                 }
                 // The empty nullable status passes no status to the check.
-                List<(EMCId, bool)> emcIdList = await this._reader.CheckPatientsEntities(req.PatientId, (IEnumerable<EMCId>) intersectIds, new EMCDataStatus?());
-                Dictionary<string, bool> dictionary = new Dictionary<string, bool>();
-                foreach ((EMCId, bool) tuple in emcIdList)
+                List<(EMCId, bool)> checkedIds = await this._reader.CheckPatientsEntities(req.PatientId, (IEnumerable<EMCId>) intersectIds, new EMCDataStatus?());
+                Dictionary<string, bool> entities = new Dictionary<string, bool>();
+                foreach ((EMCId, bool) tuple in checkedIds)
                 {
                     (EMCId, bool) valueTuple = tuple;
                     // TryAdd keeps the first result when two ids give the same string value,
                     // instead of throwing.
-                    dictionary.TryAdd(valueTuple.Item1.Value, valueTuple.Item2);
+                    entities.TryAdd(valueTuple.Item1.Value, valueTuple.Item2);
                 }
-                return PatientsEntitiesCheckResponse.Ok(dictionary);
+                return PatientsEntitiesCheckResponse.Ok(entities);
             }
             catch (Exception ex)
             {
@@ -111,13 +111,13 @@ namespace EMC.Api.Lib.Services
                 Dictionary<ulong, ILibId> patientMap;
                 // The patient map is filled here but not used by this method.
                 CoreLib.Models.Filter filter = Common.FilterHendler.ToFilter(request, out patientMap);
-                List<EMCElement> list = new List<EMCElement>(((IEnumerable<EMCRecord>)await this._reader.GetRecordsByFilterExtended(filter, request.TryGetAll)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(record => Converter.Convert(record))));
+                List<EMCElement> elements = new List<EMCElement>(((IEnumerable<EMCRecord>)await this._reader.GetRecordsByFilterExtended(filter, request.TryGetAll)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(record => Converter.Convert(record))));
                 // Every requested header gets a list, even if empty; duplicate headers in the
                 // request make ToDictionary throw, which becomes a 500.
-                Dictionary<string, List<EMCElement>> dictionary = request.Headers.ToDictionary<string, string, List<EMCElement>>((Func<string, string>) (k => k), (Func<string, List<EMCElement>>) (v => new List<EMCElement>()));
-                foreach (EMCElement emcElement in list)
-                    dictionary[emcElement.HeaderId].Add(emcElement);
-                return new RecordsByHeadersResponse(dictionary);
+                Dictionary<string, List<EMCElement>> recordsByHeader = request.Headers.ToDictionary<string, string, List<EMCElement>>((Func<string, string>) (k => k), (Func<string, List<EMCElement>>) (v => new List<EMCElement>()));
+                foreach (EMCElement emcElement in elements)
+                    recordsByHeader[emcElement.HeaderId].Add(emcElement);
+                return new RecordsByHeadersResponse(recordsByHeader);
             }
             catch (Exception ex)
             {
@@ -140,18 +140,18 @@ namespace EMC.Api.Lib.Services
                 // to a requested patient.
                 if (patientMap == null)
                     return Base.Models.ResponseBase.WithStatus<RecordsByPatientsResponse>(HttpStatusCode.InternalServerError, "Не удалось сформировать карту пациентов!");
-                List<EMCElement> list = new List<EMCElement>(((IEnumerable<EMCRecord>)await this._reader.GetRecordsByFilterExtended(filter, false)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(record => Converter.Convert(record))));
+                List<EMCElement> elements = new List<EMCElement>(((IEnumerable<EMCRecord>)await this._reader.GetRecordsByFilterExtended(filter, false)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(record => Converter.Convert(record))));
                 // Keys are the caller's own ILibId objects, so dictionary lookup depends on ILibId
                 // equality.
-                Dictionary<ILibId, List<EMCElement>> dictionary = request.Patients.ToDictionary<ILibId, ILibId, List<EMCElement>>((Func<ILibId, ILibId>) (k => k), (Func<ILibId, List<EMCElement>>) (v => new List<EMCElement>()));
-                foreach (EMCElement emcElement in list)
+                Dictionary<ILibId, List<EMCElement>> recordsByPatient = request.Patients.ToDictionary<ILibId, ILibId, List<EMCElement>>((Func<ILibId, ILibId>) (k => k), (Func<ILibId, List<EMCElement>>) (v => new List<EMCElement>()));
+                foreach (EMCElement emcElement in elements)
                 {
                     // Maps the core numeric patient id back to the caller's id; an unmapped id
                     // throws and the call fails with a 500.
                     ILibId key = patientMap[emcElement.PatientId];
-                    dictionary[key].Add(emcElement);
+                    recordsByPatient[key].Add(emcElement);
                 }
-                return new RecordsByPatientsResponse(dictionary);
+                return new RecordsByPatientsResponse(recordsByPatient);
             }
             catch (Exception ex)
             {

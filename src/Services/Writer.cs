@@ -73,10 +73,10 @@ namespace EMC.Api.Lib.Services
                 return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный запрос! Не заполнен параметр \"Author\"!");
             if (request.ReplaceDatas == null || request.ReplaceDatas.Count == 0)
                 return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный запрос! Не заполнен параметр \"ReplaceDatas\"!");
-            // newMap and dictionary link each header key with its parsed id; a repeated Guid in
+            // headerIds and headerKeys link each header key with its parsed id; a repeated Guid in
             // another key form rejects the request.
-            Dictionary<string, EMCId> newMap = new Dictionary<string, EMCId>();
-            Dictionary<EMCId, string> dictionary = new Dictionary<EMCId, string>();
+            Dictionary<string, EMCId> headerIds = new Dictionary<string, EMCId>();
+            Dictionary<EMCId, string> headerKeys = new Dictionary<EMCId, string>();
             // All headers are validated before any write, so one malformed key or multi-protocol
             // entry rejects the request with nothing replaced.
             foreach (KeyValuePair<string, List<EMCElement>> replaceData in request.ReplaceDatas)
@@ -85,19 +85,19 @@ namespace EMC.Api.Lib.Services
                 if (!Guid.TryParse(replaceData.Key, out newHeaderGuid))
                     return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный идентификатор [" + replaceData.Key + "] заголовка!");
                 EMCId emcId = new EMCId(newHeaderGuid);
-                newMap.Add(replaceData.Key, emcId);
-                if (!dictionary.TryAdd(emcId, replaceData.Key))
+                headerIds.Add(replaceData.Key, emcId);
+                if (!headerKeys.TryAdd(emcId, replaceData.Key))
                     return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный запрос! Повтор заголовка [" + replaceData.Key + "]!");
                 // Marks that a PROTOCOL element was already seen in this entry; a second one
                 // rejects the request.
-                bool flag = false;
+                bool protocolSeen = false;
                 foreach (EMCElement emcElement in replaceData.Value)
                 {
                     if (emcElement.Type == EMCDataType.PROTOCOL)
                     {
-                        if (flag)
+                        if (protocolSeen)
                             return ResponseBase.WithStatus<ReplaceRecordsByHeaderIdsResponse>(HttpStatusCode.BadRequest, "Не корректный запрос! Попытка записать нескольких протоколов поверх одного \"" + replaceData.Key + "\"!");
-                        flag = true;
+                        protocolSeen = true;
                     }
                 }
             }
@@ -108,7 +108,7 @@ namespace EMC.Api.Lib.Services
                 {
                     ReplaceStatus status = ReplaceStatus.OK;
                     string comment = (string) null;
-                    EMCId newHeaderIdKey = newMap[replacedDataKVP.Key];
+                    EMCId newHeaderIdKey = headerIds[replacedDataKVP.Key];
                     // Each header is replaced independently: a failure is recorded as ERROR for
                     // that key and the loop continues, so earlier replacements stay applied.
                     try
@@ -125,11 +125,11 @@ namespace EMC.Api.Lib.Services
                     result.Add(replacedDataKVP.Key, new ReplaceResult(status, comment));
                     comment = (string) null;
                 }
-                ReplaceRecordsByHeaderIdsResponse result1 = new ReplaceRecordsByHeaderIdsResponse(result);
+                ReplaceRecordsByHeaderIdsResponse response = new ReplaceRecordsByHeaderIdsResponse(result);
                 // The alert is OK even when some entries report ERROR; callers must inspect
                 // per-key results.
-                result1.Alert = Alert.GetOk("Успешный запрос.", "OK");
-                return result1;
+                response.Alert = Alert.GetOk("Успешный запрос.", "OK");
+                return response;
             }
             catch (Exception ex)
             {

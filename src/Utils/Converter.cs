@@ -76,7 +76,7 @@ namespace EMC.Api.Lib.Utils
 				};
 				// Set to true only when a satellite container was turned into a BSON document.
 				// ParsingPromt reads it to mark BSON content as used.
-				var test = false;
+				var bsonConverted = false;
 
 
 
@@ -89,7 +89,7 @@ namespace EMC.Api.Lib.Utils
 						var container = eMCElement.ProtocolSatelliteData.ToCoreProtocolContainer();
 						if (container is not null)
 						{
-							if (test = container.TryToBsonDocument(out var bsonDoc, out var listErrors))
+							if (bsonConverted = container.TryToBsonDocument(out var bsonDoc, out var listErrors))
 							{
 								emcRecord.BsonValue = bsonDoc;
 							}
@@ -111,7 +111,7 @@ namespace EMC.Api.Lib.Utils
 							var contSrc = eMCElement.SatelliteData.ToCoreContainer();
 							if (contSrc is not null)
 							{
-								if (test = contSrc.TryToBsonDocument(out var bsonDoc, out var listErrors))
+								if (bsonConverted = contSrc.TryToBsonDocument(out var bsonDoc, out var listErrors))
 								{
 									emcRecord.BsonValue = bsonDoc;
 								}
@@ -138,7 +138,7 @@ namespace EMC.Api.Lib.Utils
 				// set and ValueB to ValueD null, only ValueA is marked Using. BSON counts as used
 				// after a successful container conversion or when DataForJson is present.
 				emcRecord.ParsingPromt = new ParsingPromt(eMCElement.TextValue is null ? ValueContentType.NotUsing : ValueContentType.Using
-					, test ? BsonContentType.Using : eMCElement.DataForJson is not null ? BsonContentType.Using : BsonContentType.NotUsing
+					, bsonConverted ? BsonContentType.Using : eMCElement.DataForJson is not null ? BsonContentType.Using : BsonContentType.NotUsing
 					, eMCElement.ValueA.HasValue ? ValueAContentType.Using : ValueAContentType.NotUsing
 					, eMCElement.ValueB.HasValue ? ValueBContentType.Using : ValueBContentType.NotUsing
 					, eMCElement.ValueC.HasValue ? ValueCContentType.Using : ValueCContentType.NotUsing
