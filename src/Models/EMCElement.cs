@@ -75,7 +75,7 @@ namespace EMC.Api.Lib.Models
         /// </summary>
         public void SetDataForJson<T>(T data) where T : class
         {
-            this.DataForJson = (object) data;
+            this.DataForJson = data;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace EMC.Api.Lib.Models
         /// </summary>
         internal void SetDataForJson<T>(string data)
         {
-            this.DataForJson = (object) data;
+            this.DataForJson = data;
         }
 
         public EMCElement()

@@ -7,7 +7,6 @@ using EMC.Api.Lib.Common;
 using EMC.Api.Lib.Models;
 using EMC.Api.Lib.Utils;
 using EMC.CoreLib.Data;
-using EMC.CoreLib.Data.Enums;
 using EMC.CoreLib.Services.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -37,7 +36,7 @@ namespace EMC.Api.Lib.Services
             {
                 // The header id string is converted to the core id type before the call; true is
                 // passed as the reader's second argument.
-                return EMCItemContainer.Ok(((IEnumerable<EMCRecord>)await this._reader.GetRecordsByHeaderId(CoreLib.Utils.Converter.Convert(req.Id), true)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(i => Converter.Convert(i))).ToArray<EMCElement>());
+                return EMCItemContainer.Ok((await this._reader.GetRecordsByHeaderId(CoreLib.Utils.Converter.Convert(req.Id), true)).Select(i => Converter.Convert(i)).ToArray());
             }
             catch (Exception ex)
             {
@@ -53,9 +52,9 @@ namespace EMC.Api.Lib.Services
                 // itself is modified.
                 if (!req.Timestamp.HasValue)
                 {
-                    req.Timestamp = new DateTime?(DateTime.UtcNow);
+                    req.Timestamp = DateTime.UtcNow;
                 }
-                return EMCItemContainer.Ok(((IEnumerable<EMCRecord>)await this._reader.GetPatientMask(req.PatientId, req.Timestamp.Value, false, false)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(i => Converter.Convert(i))).ToArray<EMCElement>());
+                return EMCItemContainer.Ok((await this._reader.GetPatientMask(req.PatientId, req.Timestamp.Value, false, false)).Select(i => Converter.Convert(i)).ToArray());
             }
             catch (Exception ex)
             {
@@ -81,15 +80,14 @@ namespace EMC.Api.Lib.Services
                     else if (Guid.TryParse(entitiesId, out guid))
                         intersectIds.Add(new EMCId(guid));
                 }
-                // The empty nullable status passes no status to the check.
-                List<(EMCId, bool)> checkedIds = await this._reader.CheckPatientsEntities(req.PatientId, (IEnumerable<EMCId>) intersectIds, new EMCDataStatus?());
+                // The null status passes no status to the check.
+                List<(EMCId, bool)> checkedIds = await this._reader.CheckPatientsEntities(req.PatientId, intersectIds, null);
                 Dictionary<string, bool> entities = new Dictionary<string, bool>();
                 foreach ((EMCId, bool) tuple in checkedIds)
                 {
-                    (EMCId, bool) valueTuple = tuple;
                     // TryAdd keeps the first result when two ids give the same string value,
                     // instead of throwing.
-                    entities.TryAdd(valueTuple.Item1.Value, valueTuple.Item2);
+                    entities.TryAdd(tuple.Item1.Value, tuple.Item2);
                 }
                 return PatientsEntitiesCheckResponse.Ok(entities);
             }
@@ -111,10 +109,10 @@ namespace EMC.Api.Lib.Services
                 Dictionary<ulong, ILibId> patientMap;
                 // The patient map is filled here but not used by this method.
                 CoreLib.Models.Filter filter = Common.FilterHendler.ToFilter(request, out patientMap);
-                List<EMCElement> elements = new List<EMCElement>(((IEnumerable<EMCRecord>)await this._reader.GetRecordsByFilterExtended(filter, request.TryGetAll)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(record => Converter.Convert(record))));
+                List<EMCElement> elements = new List<EMCElement>((await this._reader.GetRecordsByFilterExtended(filter, request.TryGetAll)).Select(record => Converter.Convert(record)));
                 // Every requested header gets a list, even if empty; duplicate headers in the
                 // request make ToDictionary throw, which becomes a 500.
-                Dictionary<string, List<EMCElement>> recordsByHeader = request.Headers.ToDictionary<string, string, List<EMCElement>>((Func<string, string>) (k => k), (Func<string, List<EMCElement>>) (v => new List<EMCElement>()));
+                Dictionary<string, List<EMCElement>> recordsByHeader = request.Headers.ToDictionary(k => k, v => new List<EMCElement>());
                 foreach (EMCElement emcElement in elements)
                     recordsByHeader[emcElement.HeaderId].Add(emcElement);
                 return new RecordsByHeadersResponse(recordsByHeader);
@@ -140,10 +138,10 @@ namespace EMC.Api.Lib.Services
                 // to a requested patient.
                 if (patientMap == null)
                     return Base.Models.ResponseBase.WithStatus<RecordsByPatientsResponse>(HttpStatusCode.InternalServerError, "Не удалось сформировать карту пациентов!");
-                List<EMCElement> elements = new List<EMCElement>(((IEnumerable<EMCRecord>)await this._reader.GetRecordsByFilterExtended(filter, false)).Select<EMCRecord, EMCElement>((Func<EMCRecord, EMCElement>)(record => Converter.Convert(record))));
+                List<EMCElement> elements = new List<EMCElement>((await this._reader.GetRecordsByFilterExtended(filter, false)).Select(record => Converter.Convert(record)));
                 // Keys are the caller's own ILibId objects, so dictionary lookup depends on ILibId
                 // equality.
-                Dictionary<ILibId, List<EMCElement>> recordsByPatient = request.Patients.ToDictionary<ILibId, ILibId, List<EMCElement>>((Func<ILibId, ILibId>) (k => k), (Func<ILibId, List<EMCElement>>) (v => new List<EMCElement>()));
+                Dictionary<ILibId, List<EMCElement>> recordsByPatient = request.Patients.ToDictionary(k => k, v => new List<EMCElement>());
                 foreach (EMCElement emcElement in elements)
                 {
                     // Maps the core numeric patient id back to the caller's id; an unmapped id

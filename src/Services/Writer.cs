@@ -33,34 +33,30 @@ namespace EMC.Api.Lib.Services
 
         public async Task<SavingResponse> AddRecordsTree(SavingRequest savingRequest)
         {
-            SavingResponse resultBase;
             try
             {
-                await this._writer.AddRecordsTree((IEnumerable<EMCRecord>)Converter.Convert((IEnumerable<EMCElement>)savingRequest.Items));
-                resultBase = ResponseBase.Ok<SavingResponse>();
+                await this._writer.AddRecordsTree(Converter.Convert(savingRequest.Items));
+                return ResponseBase.Ok<SavingResponse>();
             }
             catch (Exception ex)
             {
-                resultBase = ResponseBase.WithStatus<SavingResponse>(HttpStatusCode.InternalServerError, ex.Message);
+                return ResponseBase.WithStatus<SavingResponse>(HttpStatusCode.InternalServerError, ex.Message);
             }
-            return resultBase;
         }
 
         public async Task<CancellationResponse> CancelRecords(
             CancellationRequest request)
         {
-            CancellationResponse resultBase;
             try
             {
                 // 0 is passed as the writer's second argument to cancellation.
-                await this._writer.CancelRecords(request.Ids.Select<string, EMCId>((Func<string, EMCId>) (i => CoreLib.Utils.Converter.Convert(i))), 0UL);
-                resultBase = ResponseBase.Ok<CancellationResponse>();
+                await this._writer.CancelRecords(request.Ids.Select(i => CoreLib.Utils.Converter.Convert(i)), 0UL);
+                return ResponseBase.Ok<CancellationResponse>();
             }
             catch (Exception ex)
             {
-                resultBase = ResponseBase.WithStatus<CancellationResponse>(HttpStatusCode.InternalServerError, ex.Message);
+                return ResponseBase.WithStatus<CancellationResponse>(HttpStatusCode.InternalServerError, ex.Message);
             }
-            return resultBase;
         }
 
         public async Task<ReplaceRecordsByHeaderIdsResponse> ReplaceRecordsByHeaderIds(
@@ -107,7 +103,7 @@ namespace EMC.Api.Lib.Services
                 foreach (KeyValuePair<string, List<EMCElement>> replacedDataKVP in request.ReplaceDatas)
                 {
                     ReplaceStatus status = ReplaceStatus.OK;
-                    string comment = (string) null;
+                    string comment = null;
                     EMCId newHeaderIdKey = headerIds[replacedDataKVP.Key];
                     // Each header is replaced independently: a failure is recorded as ERROR for
                     // that key and the loop continues, so earlier replacements stay applied.
@@ -115,7 +111,7 @@ namespace EMC.Api.Lib.Services
                     {
                         // Replaced records are given status REPLACED and attributed to
                         // request.Author.
-                        await this._writer.ReplaceRecordsByHeaderIds((IEnumerable<EMCRecord>)Converter.Convert((IEnumerable<EMCElement>)replacedDataKVP.Value), newHeaderIdKey, request.Author, new EMCDataStatus?(EMCDataStatus.REPLACED));
+                        await this._writer.ReplaceRecordsByHeaderIds(Converter.Convert(replacedDataKVP.Value), newHeaderIdKey, request.Author, EMCDataStatus.REPLACED);
                     }
                     catch (Exception)
                     {
@@ -123,7 +119,6 @@ namespace EMC.Api.Lib.Services
                         status = ReplaceStatus.ERROR;
                     }
                     result.Add(replacedDataKVP.Key, new ReplaceResult(status, comment));
-                    comment = (string) null;
                 }
                 ReplaceRecordsByHeaderIdsResponse response = new ReplaceRecordsByHeaderIdsResponse(result);
                 // The alert is OK even when some entries report ERROR; callers must inspect
